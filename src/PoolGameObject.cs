@@ -178,7 +178,7 @@ public class PoolGameObject : MonoBehaviour
     //Transform.position свойство получения/установки позиции трансформ объекта
     //Transform.eulerAngles свойство получения/установки углов эйлера трансформ объекта
     //GameObject.SetActive свойство установки присвоения переключателя активности текущего объекта
-    public GameObject GetObject(Vector3 position, Vector3 euler, bool state)
+    public GameObject GetObject(Vector3 position, Vector3 euler = default, bool state = false)
     {
         //Получаем объект из пула
         GameObject go = GetObject();
