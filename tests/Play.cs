@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 // The engine stand-in is one scene at a time.
@@ -10,6 +11,7 @@ static class Play
     public static Scene Ready(int weapon)
     {
         var s = Scene.Build();
+        CrossPlatformInputManager.SetAxis("Vertical", 0);
         s.zombies.createGenerator = false;
         Engine.Frame();
         for (int i = 0; i < weapon; i++)
