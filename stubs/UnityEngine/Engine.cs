@@ -276,7 +276,7 @@ namespace UnityEngine
         {
             for (var t = from.GetType(); t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && (f.IsPublic || t.Assembly == typeof(Object).Assembly))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || t.Assembly == typeof(Object).Assembly))
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
