@@ -22,8 +22,7 @@ public class Scene
     public PoolGameObject zombies, bullets, flashShot, flashHit, bloodHit;
     public Transform zombiesRoot;
     public SpawnPointZombee spawnPoints;
-    public Collider floor;
-    public GameObject zombiePrefab;
+    Collider floor;
     public Item medkit, ammoBox;
 
     public static Scene Build()
@@ -273,7 +272,6 @@ public class Scene
         zombie.distanceAttack = 1.5f;
         zombie.predDmageTime = 0.5f;
         bot.SetActive(false);
-        zombiePrefab = bot;
 
         var points = Make("SpawnPoints");
         spawnPoints = points.AddComponent<SpawnPointZombee>();
