@@ -36,10 +36,8 @@ namespace UnityEngine
         public static void Load()
         {
             loaded = true;
-            foreach (var go in objects.ToArray())
-                if (go.activeInHierarchy)
-                    foreach (var b in go.components.OfType<Behaviour>().ToArray())
-                        Wake(b);
+            foreach (var root in objects.Where(g => g.transform.parent is null).ToArray())
+                Switch(root.transform, true);
         }
 
         public static void Run(float seconds)

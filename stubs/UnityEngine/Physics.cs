@@ -13,16 +13,7 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
         public bool isTrigger;
 
-        public Rigidbody attachedRigidbody
-        {
-            get
-            {
-                for (var t = transform; t is not null; t = t.parent)
-                    if (t.GetComponent<Rigidbody>() is Rigidbody body)
-                        return body;
-                return null;
-            }
-        }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         Vector3 min => transform.position + center - size * 0.5f;
         Vector3 max => transform.position + center + size * 0.5f;
