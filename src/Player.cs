@@ -101,7 +101,8 @@ public class Player : MonoBehaviour
 
         if (this.CompareTag("Bot"))
         {
-            if (health <= 0)
+            // A dead bot is counted as killed only once.
+            if (health <= 0 && !isDeath)
             {
                 (GetComponent(typeof(AICharacterControl)) as AICharacterControl).enabled = false;
 

@@ -160,10 +160,13 @@ public class ZombieTests
     }
 
     [Fact]
-    public void MoreThanAThousandKillsShowTheWinPanel()
+    public void MoreThanAThousandKillsShowTheWinPanelAndHitsOnADeadZombieCountNone()
     {
         var s = Play.Ready(0);
         var bot = Play.Zombie(s, 30);
+        for (int i = 0; i < 1001; i++)
+            bot.Damage(100);
+        Assert.False(s.menu.endPanel.activeSelf);
         for (int i = 0; i < 1001; i++)
         {
             bot.Damage(100);
