@@ -204,10 +204,8 @@ public class Weapon {
 		if (isTimeReload)
 			return;
 
-		// Starts only when the reserve exceeds a full magazine. With allAmmo 12 and
-		// maxAmmoInMagazine 12, nothing happens. Ammo moves later in Update, after timeReload.
-		int a = allAmmo - maxAmmoInMagazine;
-		if (a > 0)
+		// Starts only when there is ammo in reserve. Ammo moves later in Update, after timeReload.
+		if (allAmmo > 0)
 		{
 			gunAnimator.SetBool("reload", true);
 			isTimeReload = true;
@@ -288,11 +286,12 @@ public class Weapon {
 				isTimeReload = false;
 				gunAnimator.SetBool("reload", false);
 				// The reserve is checked again when the reload finishes. Example: ammo 4, magazine
-				// 12, reserve 50 gives 12 in the magazine and 42 in reserve.
-				int a = allAmmo - maxAmmoInMagazine;
-				if (a > 0)
+				// 12, reserve 50 gives 12 in the magazine and 42 in reserve; reserve 5 gives 9 and 0.
+				if (allAmmo > 0)
 				{
 					int b = maxAmmoInMagazine - ammo;
+					if (b > allAmmo)
+						b = allAmmo;
 					if (b > 0)
 					{
 						allAmmo -= b;

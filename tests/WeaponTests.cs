@@ -127,7 +127,7 @@ public class WeaponTests
     }
 
     [Fact]
-    public void EmptyMagazineAsksForAReloadWhichNeedsMoreThanAMagazineInReserve()
+    public void EmptyMagazineAsksForAReloadAndAShortReserveLoadsWhatItHolds()
     {
         var s = Play.Ready(1);
         var pistol = s.weapons.GetCurrentWeapon();
@@ -144,7 +144,11 @@ public class WeaponTests
         Assert.True(pistol.isTimeReload);
         Engine.Run(1.1f);
         pistol.ammo = 4;
-        pistol.allAmmo = 12;
+        pistol.allAmmo = 5;
+        pistol.Reload();
+        Engine.Run(1.1f);
+        Assert.Equal(9, pistol.ammo);
+        Assert.Equal(0, pistol.allAmmo);
         pistol.Reload();
         Assert.False(pistol.isTimeReload);
         pistol.AddAmmo(200);
