@@ -259,7 +259,8 @@ public class Weapon {
 				    else
 						ammoShot.OnShot(ray, audioSource, spawnAmmoPoint, mainCamera.transform.eulerAngles, layerMask.value);
 					
-					ammo--;
+					if (!isInfinityAmmo)
+						ammo--;
 					if (textAmmoCount)
 						textAmmoCount.text = ammo.ToString();
 				}

@@ -95,7 +95,7 @@ public class WeaponTests
     }
 
     [Fact]
-    public void BurstFiresWhileShoteRoundsAndShotgunPelletsUseOneRound()
+    public void BurstFiresWhileShoteRoundsFreeWithInfiniteAmmoAndShotgunPelletsUseOneRound()
     {
         var s = Play.Ready(2);
         s.weapons.OnShotUpClick();
@@ -104,6 +104,11 @@ public class WeaponTests
         Assert.False(s.weapons.CurrentWeaponIsShoot());
 
         var rifle = s.weapons.GetCurrentWeapon();
+        rifle.isInfinityAmmo = true;
+        s.weapons.OnShotUpClick();
+        Engine.Run(0.5f);
+        Assert.Equal("27", s.ammo.text);
+        rifle.isInfinityAmmo = false;
         rifle.shotGunEffect = true;
         rifle.shotGunParticle = 5;
         var bot = Play.Zombie(s, 5);
