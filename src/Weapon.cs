@@ -144,8 +144,8 @@ public class Weapon {
 						dir.y += Random.Range(-accuracy, accuracy);
 						dir.z += Random.Range(-accuracy, accuracy);
 					}
-					ray.direction += dir;
-					ammoShot.OnShot(ray, audioSource, spawnAmmoPoint, mainCameraAngles, layerMask.value);
+					Ray rayParticle = new Ray(ray.origin, ray.direction + dir);
+					ammoShot.OnShot(rayParticle, audioSource, spawnAmmoPoint, mainCameraAngles, layerMask.value);
 					PlayShot();
 				}
 			}

@@ -116,6 +116,18 @@ public class WeaponTests
         s.weapons.OnShotUpClick();
         Assert.Equal(1000 - 5 * 35, bot.health);
         Assert.Equal("26", s.ammo.text);
+
+        rifle.accuracy = 0.1f;
+        rifle.shotGunParticle = 20;
+        bot.gameObject.SetActive(false);
+        Engine.Run(0.5f);
+        s.weapons.OnShotUpClick();
+        for (int i = 0; i < s.bullets.transform.childCount; i++)
+        {
+            Vector3 end = s.bullets.transform.GetChild(i).GetChild(0).GetComponent<AmmoFly>().endPoint;
+            Assert.InRange(end.x, -1.1f, 1.1f);
+            Assert.InRange(end.y, 0.4f, 2.6f);
+        }
     }
 
     [Fact]
