@@ -74,7 +74,7 @@ public class AmmoShot  : MonoBehaviour {
 			targetPoint = rc.point;
 			if (IsPlayerCollider(rc.collider, out player, out isHeadShot))
 			{
-				pointHit =  rc.collider.transform.position - targetPoint;
+				pointHit = targetPoint;
 				if (isKnife)
 				{
 					PlaySoundFromShot(rc.collider, audioSource);

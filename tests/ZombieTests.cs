@@ -82,7 +82,7 @@ public class ZombieTests
     }
 
     [Fact]
-    public void ZombieClawFiresInBurstsAndHurtsThePlayer()
+    public void ZombieClawFiresInBurstsAndHurtsThePlayerWithItsFlashAtTheHit()
     {
         var s = Play.Ready(0);
         var bot = Play.Zombie(s, 3);
@@ -91,6 +91,8 @@ public class ZombieTests
         Assert.InRange(bot.GetComponent<BotAnimator>().stepShoot, 1, 4);
         Engine.Run(3);
         Assert.True(s.player.health < 125 && s.player.health % 10 == 5);
+        for (int i = 0; i < s.flashHit.transform.childCount; i++)
+            Assert.InRange(s.flashHit.transform.GetChild(i).position.z, 0.5f, 0.7f);
     }
 
     [Fact]
