@@ -21,8 +21,8 @@ public class RigdollState : MonoBehaviour {
 			// Every body needs a Collider on the same object, or toggling fails.
 			cashDatas[i].collider = rigidbodys[i].GetComponent<Collider>();
 			cashDatas[i].transform = (cashDatas[i].rigidbody).transform;
-			cashDatas[i].localEulerAngles = cashDatas[i].transform.localEulerAngles;
-			cashDatas[i].localPosition = cashDatas[i].transform.position;
+			cashDatas[i].localEulerAngles = cashDatas[i].transform.eulerAngles;
+			cashDatas[i].localPosition = cashDatas[i].transform.localPosition;
 
 
 		}
