@@ -71,7 +71,7 @@ public class SpawnPointZombee : MonoBehaviour {
 
 			Data[] arrData = listData.ToArray();
 			BubbleSort(arrData);
-			return arrData[Random.Range(0, arrData.Length)].transformWayPoint;
+			return arrData[0].transformWayPoint;
 		}
 		else
 		{
