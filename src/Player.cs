@@ -104,20 +104,20 @@ public class Player : MonoBehaviour
             // A dead bot is counted as killed only once.
             if (health <= 0 && !isDeath)
             {
-                (GetComponent(typeof(AICharacterControl)) as AICharacterControl).enabled = false;
+                GetComponent<AICharacterControl>().enabled = false;
 
                 isDeath = true;
 
-                (GetComponent(typeof(NavMeshAgent)) as NavMeshAgent).enabled = false;
-                (GetComponent(typeof(Animator)) as Animator).enabled = false;
-                (GetComponent<Collider>() as Collider).enabled = false;
+                GetComponent<NavMeshAgent>().enabled = false;
+                GetComponent<Animator>().enabled = false;
+                GetComponent<Collider>().enabled = false;
 
                 SetDamageTriggers(false);
 
-                (GetComponent(typeof(TimeManager)) as TimeManager).enabled = true;
-                (GetComponent<Rigidbody>() as Rigidbody).isKinematic = true;
+                GetComponent<TimeManager>().enabled = true;
+                GetComponent<Rigidbody>().isKinematic = true;
 
-                (GetComponent(typeof(BotAnimator)) as BotAnimator).enabled = false;
+                GetComponent<BotAnimator>().enabled = false;
 
                 killedZobies++;
 
@@ -140,7 +140,7 @@ public class Player : MonoBehaviour
 
                 SatMainPlayer(false);
                 animatorCamera.SetBool("IsDie", true);
-                (GetComponent(typeof(FirstPersonController)) as FirstPersonController).enabled = false;
+                GetComponent<FirstPersonController>().enabled = false;
                 // OnDead is called by name after 3 seconds so the death animation can play.
                 // Renaming the method breaks this without any error.
                 Invoke("OnDead", 3.0f);
@@ -184,7 +184,7 @@ public class Player : MonoBehaviour
         SatMainPlayer(true);
         isDeath = false;
 
-        (GetComponent(typeof(FirstPersonController)) as FirstPersonController).enabled = true;
+        GetComponent<FirstPersonController>().enabled = true;
     }
 
     void OnDead()
