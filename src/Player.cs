@@ -176,7 +176,7 @@ public class Player : MonoBehaviour
 
     void Replay()
     {
-        health = 125;
+        health = maxHealth;
         UpdateHealth();
 
         blinking.enabled = true;
