@@ -135,8 +135,7 @@ public class BotAnimator : MonoBehaviour {
 		// forward amount required to head in the desired direction.
 		if (move.magnitude > 1f) move.Normalize();
 		move = transform.InverseTransformDirection(move);
-		Vector3 v3 = Vector3.up;
-		move = Vector3.ProjectOnPlane(move, v3);
+		move = Vector3.ProjectOnPlane(move, Vector3.up);
 		float forward = move.z;
 		if (forward == 0) {
 			animator.SetFloat ("speed", forward);
@@ -147,7 +146,7 @@ public class BotAnimator : MonoBehaviour {
 		}
 		// forward is the local z of a vector clamped to length 1, so it lies in -1..1. At 0.4 or
 		// more the bot counts as running.
-		isRunig = forward >= 0.4f ? true : false;
+		isRunig = forward >= 0.4f;
 
 	}
 

@@ -180,10 +180,9 @@ public class FirstPesonAnimator : MonoBehaviour
         //В локальное. Перевод перемещения в локальное
         move = transform.InverseTransformDirection(move);
         //Возвращает проекцию перемещения на горизонтальную плоскость
-        Vector3 vector3 = Vector3.up;
         // Removes the vertical part left after converting to local space, so camera pitch does not
         // change ahead.
-        move = Vector3.ProjectOnPlane(move, vector3);
+        move = Vector3.ProjectOnPlane(move, Vector3.up);
         //Передаём перемещение переднее
         float ahead = move.z;
 
