@@ -137,15 +137,14 @@ public class FirstPesonAnimator : MonoBehaviour
     }
 
     /// <summary>
-    /// v holds the Horizontal axis and h the Vertical one, so h drives forward motion and v drives
-    /// strafing.
+    /// The Vertical axis drives forward motion and the Horizontal axis drives strafing.
     /// </summary>
     private void FixedUpdate()
     {
         //Ось перемещения Horizontal смещена в отрицательную сторону если игрок движется влево, иначе в положительную
-        float v = CrossPlatformInputManager.GetAxis("Horizontal");
+        float horizontal = CrossPlatformInputManager.GetAxis("Horizontal");
         //Ось перемещения Vertical смещена в отрицательную сторону если игрок движется назад, иначе вперёд
-        float h = CrossPlatformInputManager.GetAxis("Vertical");
+        float vertical = CrossPlatformInputManager.GetAxis("Vertical");
 
         //Если камера задана
         if (trMainCamera != null)     
@@ -153,12 +152,12 @@ public class FirstPesonAnimator : MonoBehaviour
             //Поворачиваем MainCamera на управление перемещения
             m_CamForward = Vector3.Scale(trMainCamera.forward, new Vector3(1, 0, 1)).normalized;
             //Перемещение относительно направления камеры
-            m_Move = h * m_CamForward + v * trMainCamera.right;
+            m_Move = vertical * m_CamForward + horizontal * trMainCamera.right;
         }
         else
         {
             // Without a camera, input is read along world axes.
-            m_Move = h * Vector3.forward + v * Vector3.right;
+            m_Move = vertical * Vector3.forward + horizontal * Vector3.right;
         }
         Move(m_Move);
     }
