@@ -39,18 +39,18 @@ public class AmmoShot  : MonoBehaviour {
 
 	void PlaySoundFromShot(Collider collider, AudioSource audioSource)
 	{
-		var isFlag = false;
+		var isPlayed = false;
 		// Every matching entry plays, so when several match, the last one's clip is heard. The
 		// miss sound plays only when none matched.
 		foreach (var item in soundData) 
 		{
 			if ( item.TryPlayFromCollider(collider, audioSource) )
 			{
-				isFlag = true;
+				isPlayed = true;
 			}
 		}
 
-		if ( isFlag == false)
+		if ( isPlayed == false)
 		{
 			audioSource.clip = sound_miss;
 			audioSource.Play();
@@ -116,8 +116,7 @@ public class AmmoShot  : MonoBehaviour {
 		}
 		GameObject objectHit = null;
 		// With no hit, rc.collider is null and IsBot returns false, so the flash effect is used.
-		bool argIsBot = IsBot(rc.collider);
-		if ( argIsBot )
+		if ( IsBot(rc.collider) )
 		{
 			objectHit = bloodHit.GetObject( trSpawnPoint.position );
 			objectHit.transform.GetChild(0).eulerAngles = mainCameraEulerAngles;
@@ -132,14 +131,14 @@ public class AmmoShot  : MonoBehaviour {
 			objectShotFlash.transform.position = trSpawnPoint.position;
 			objectShotFlash.SetActive(true);
 		}
-		AmmoFly ammoShot = null;
+		AmmoFly ammoFly = null;
 		if ( bullet != null )
 		{
-			ammoShot = objectShot.transform.GetChild(0).GetComponent<AmmoFly>();
-			ammoShot.endPoint = targetPoint;
-			ammoShot.transform.position = trSpawnPoint.position;
-			ammoShot.transform.eulerAngles = trSpawnPoint.eulerAngles;
-			ammoShot.eulerAngles = trSpawnPoint.eulerAngles;
+			ammoFly = objectShot.transform.GetChild(0).GetComponent<AmmoFly>();
+			ammoFly.endPoint = targetPoint;
+			ammoFly.transform.position = trSpawnPoint.position;
+			ammoFly.transform.eulerAngles = trSpawnPoint.eulerAngles;
+			ammoFly.eulerAngles = trSpawnPoint.eulerAngles;
 			objectShot.SetActive(true);
 		}
 	
@@ -152,7 +151,7 @@ public class AmmoShot  : MonoBehaviour {
 		{
 			// The hit effect lasts as long as the bullet's flight, e.g. 50 units at speed 100 and
 			// multiplier 1 gives 0.5 seconds.
-			float timeLive = distanceShot / (ammoShot.speed * multipleSpeed);
+			float timeLive = distanceShot / (ammoFly.speed * multipleSpeed);
 			objectHit.GetComponent<TimeManager>().closeTime = timeLive;
 		}
 		objectHit.SetActive(true);
