@@ -119,8 +119,8 @@ public class Weapon {
 			{
 				// The ray runs through the screen centre. Without a camera, it uses the muzzle's
 				// forward.
-				Vector2 newRay = new Vector2(Screen.width / 2f, Screen.height / 2f);
-				ray = mainCamera.ScreenPointToRay(newRay);
+				Vector2 screenCenter = new Vector2(Screen.width / 2f, Screen.height / 2f);
+				ray = mainCamera.ScreenPointToRay(screenCenter);
 			}
 			else
 				ray = new Ray(spawnAmmoPoint.position, spawnAmmoPoint.forward);
@@ -247,10 +247,10 @@ public class Weapon {
 				else if (ammo > 0)
 				{
 					// Burst rounds follow the plain centre ray with no spread.
-					Vector2 newRay = new Vector2(Screen.width / 2f, Screen.height / 2f);
+					Vector2 screenCenter = new Vector2(Screen.width / 2f, Screen.height / 2f);
 					Ray ray;
 					if (mainCamera)
-						ray = mainCamera.ScreenPointToRay(newRay);
+						ray = mainCamera.ScreenPointToRay(screenCenter);
 					else
 						ray = new Ray(spawnAmmoPoint.position, spawnAmmoPoint.forward);
 
@@ -290,13 +290,13 @@ public class Weapon {
 				// 12, reserve 50 gives 12 in the magazine and 42 in reserve; reserve 5 gives 9 and 0.
 				if (allAmmo > 0)
 				{
-					int b = maxAmmoInMagazine - ammo;
-					if (b > allAmmo)
-						b = allAmmo;
-					if (b > 0)
+					int loadAmmo = maxAmmoInMagazine - ammo;
+					if (loadAmmo > allAmmo)
+						loadAmmo = allAmmo;
+					if (loadAmmo > 0)
 					{
-						allAmmo -= b;
-						ammo += b;
+						allAmmo -= loadAmmo;
+						ammo += loadAmmo;
 						textAmmoCount.text = ammo.ToString();
 					}
 				}
