@@ -20,8 +20,8 @@ public class RigdollState : MonoBehaviour {
 			cashDatas[i].rigidbody = rigidbodys[i];
 			// Every body needs a Collider on the same object, or toggling fails.
 			cashDatas[i].collider = rigidbodys[i].GetComponent<Collider>();
-			cashDatas[i].transform = (cashDatas[i].rigidbody).transform;
-			cashDatas[i].localEulerAngles = cashDatas[i].transform.eulerAngles;
+			cashDatas[i].transform = cashDatas[i].rigidbody.transform;
+			cashDatas[i].eulerAngles = cashDatas[i].transform.eulerAngles;
 			cashDatas[i].localPosition = cashDatas[i].transform.localPosition;
 
 
@@ -65,17 +65,17 @@ public class RigdollState : MonoBehaviour {
 	class CashData {
 		public Rigidbody rigidbody;
 		public Transform transform;
-		public Vector3 localEulerAngles;
+		public Vector3 eulerAngles;
 		public Vector3 localPosition;
 		public Collider collider;
 
 		public void SavePositions(){
-			localEulerAngles = transform.eulerAngles;
+			eulerAngles = transform.eulerAngles;
 			localPosition = transform.localPosition;
 		}
 
 		public void RestoryPositions(){
-			transform.eulerAngles = localEulerAngles;
+			transform.eulerAngles = eulerAngles;
 			transform.localPosition = localPosition;
 		}
 
