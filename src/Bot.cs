@@ -10,7 +10,7 @@ public class Bot : Player
 	public float damageTime = 1;
 	public float predDmageTime = 1;
 
-	private UnityEngine.Animator m_animator;
+	private Animator m_animator;
 	private NavMeshAgent navMeshAgent;
 	private float lastDamageTime;
 	private float lastDamagePreTime;
@@ -20,7 +20,7 @@ public class Bot : Player
 
 	void Awake()
 	{
-		m_animator = GetComponent<UnityEngine.Animator>();
+		m_animator = GetComponent<Animator>();
 		navMeshAgent = GetComponent<NavMeshAgent>();
 	}
 
