@@ -14,7 +14,7 @@ public class CreateCollisions : MonoBehaviour {
 	for (int i = 0; i < count; i++) {
 			Transform trBarricade = transform.GetChild(i);
 			GameObject obj = Instantiate(goPrefabCollisions);
-			obj.transform.position = trBarricade.transform.position;
+			obj.transform.position = trBarricade.position;
 			obj.transform.parent = parenttransform;
 			obj.transform.eulerAngles = trBarricade.eulerAngles;
 		}
