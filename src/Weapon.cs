@@ -286,19 +286,16 @@ public class Weapon {
 
 				isTimeReload = false;
 				gunAnimator.SetBool("reload", false);
-				// The reserve is checked again when the reload finishes. Example: ammo 4, magazine
+				// The load is capped by the reserve when the reload finishes. Example: ammo 4, magazine
 				// 12, reserve 50 gives 12 in the magazine and 42 in reserve; reserve 5 gives 9 and 0.
-				if (allAmmo > 0)
+				int loadAmmo = maxAmmoInMagazine - ammo;
+				if (loadAmmo > allAmmo)
+					loadAmmo = allAmmo;
+				if (loadAmmo > 0)
 				{
-					int loadAmmo = maxAmmoInMagazine - ammo;
-					if (loadAmmo > allAmmo)
-						loadAmmo = allAmmo;
-					if (loadAmmo > 0)
-					{
-						allAmmo -= loadAmmo;
-						ammo += loadAmmo;
-						textAmmoCount.text = ammo.ToString();
-					}
+					allAmmo -= loadAmmo;
+					ammo += loadAmmo;
+					textAmmoCount.text = ammo.ToString();
 				}
 			}
 		}
